@@ -619,8 +619,9 @@ namespace SilverlightSimpleBarcodeReaderDemo
             {
                 // create new image
                 BitmapImage bitmapImage = new BitmapImage();
-                // The same stream is read again on every reload and is never rewound here; if
+                // The same stream is read again on every reload, so it is rewound first; if
                 // SetSource fails, the previous image stays displayed.
+                _sourceImageStream.Position = 0;
                 bitmapImage.SetSource(_sourceImageStream);
 
                 // view new image
