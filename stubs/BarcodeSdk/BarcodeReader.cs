@@ -134,7 +134,8 @@ namespace Vintasoft.SilverlightBarcode
                 // premultiplied ARGB laid over white
                 int pixel = bitmap.Pixels[i];
                 int white = 255 - ((pixel >> 24) & 255);
-                _luminance[i] = (byte)((((pixel >> 16) & 255) + white) * 299 / 1000 + (((pixel >> 8) & 255) + white) * 587 / 1000 + ((pixel & 255) + white) * 114 / 1000);
+                int red = ((pixel >> 16) & 255) + white, green = ((pixel >> 8) & 255) + white, blue = (pixel & 255) + white;
+                _luminance[i] = (byte)((red * 299 + green * 587 + blue * 114) / 1000);
             }
             _found = new List<Candidate>();
 
