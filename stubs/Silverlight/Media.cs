@@ -121,28 +121,32 @@ namespace System.Windows.Media.Imaging
 
         public int PixelHeight { get; internal set; }
 
-        // Wraps the pixels, premultiplied ARGB, in a SkiaSharp bitmap that shares their memory.
-        internal SKBitmap ToSKBitmap(GCHandle pinned)
-        {
-            SKBitmap bitmap = new SKBitmap();
-            bitmap.InstallPixels(new SKImageInfo(PixelWidth, PixelHeight, SKColorType.Bgra8888, SKAlphaType.Premul), pinned.AddrOfPinnedObject());
-            return bitmap;
-        }
-
-        // Writes the bitmap to a PNG file; the host's 'save' command.
-        internal void SavePng(string fileName)
+        // Hands the action a SkiaSharp bitmap that shares the pixels' memory, premultiplied ARGB.
+        internal void UseSKBitmap(Action<SKBitmap> action)
         {
             GCHandle pinned = GCHandle.Alloc(pixels, GCHandleType.Pinned);
             try
             {
-                using (SKBitmap bitmap = ToSKBitmap(pinned))
-                using (SKData data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
-                    File.WriteAllBytes(fileName, data.ToArray());
+                using (SKBitmap bitmap = new SKBitmap())
+                {
+                    bitmap.InstallPixels(new SKImageInfo(PixelWidth, PixelHeight, SKColorType.Bgra8888, SKAlphaType.Premul), pinned.AddrOfPinnedObject());
+                    action(bitmap);
+                }
             }
             finally
             {
                 pinned.Free();
             }
+        }
+
+        // Writes the bitmap to a PNG file; the host's 'save' command.
+        internal void SavePng(string fileName)
+        {
+            UseSKBitmap(bitmap =>
+            {
+                using (SKData data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                    File.WriteAllBytes(fileName, data.ToArray());
+            });
         }
     }
 
@@ -192,35 +196,31 @@ namespace System.Windows.Media.Imaging
 
         public void Invalidate()
         {
-            GCHandle pinned = GCHandle.Alloc(pixels, GCHandleType.Pinned);
-            try
+            UseSKBitmap(bitmap =>
             {
-                using (SKBitmap bitmap = ToSKBitmap(pinned))
                 using (SKCanvas canvas = new SKCanvas(bitmap))
                 {
                     foreach (Shapes.Path path in _rendered)
                     {
-                        SKPathBuilder builder = new SKPathBuilder();
-                        foreach (PathFigure figure in ((PathGeometry)path.Data).Figures)
+                        using (SKPathBuilder builder = new SKPathBuilder())
                         {
-                            builder.MoveTo((float)figure.StartPoint.X, (float)figure.StartPoint.Y);
-                            foreach (LineSegment segment in figure.Segments)
-                                builder.LineTo((float)segment.Point.X, (float)segment.Point.Y);
-                            if (figure.IsClosed)
-                                builder.Close();
-                        }
-                        using (SKPath skPath = builder.Detach())
-                        {
-                            DrawPath(canvas, skPath, path.Fill, SKPaintStyle.Fill, 0);
-                            DrawPath(canvas, skPath, path.Stroke, SKPaintStyle.Stroke, path.StrokeThickness);
+                            foreach (PathFigure figure in ((PathGeometry)path.Data).Figures)
+                            {
+                                builder.MoveTo((float)figure.StartPoint.X, (float)figure.StartPoint.Y);
+                                foreach (LineSegment segment in figure.Segments)
+                                    builder.LineTo((float)segment.Point.X, (float)segment.Point.Y);
+                                if (figure.IsClosed)
+                                    builder.Close();
+                            }
+                            using (SKPath skPath = builder.Detach())
+                            {
+                                DrawPath(canvas, skPath, path.Fill, SKPaintStyle.Fill, 0);
+                                DrawPath(canvas, skPath, path.Stroke, SKPaintStyle.Stroke, path.StrokeThickness);
+                            }
                         }
                     }
                 }
-            }
-            finally
-            {
-                pinned.Free();
-            }
+            });
             _rendered.Clear();
         }
 
