@@ -184,7 +184,8 @@ namespace Vintasoft.SilverlightBarcode
             int interval = Math.Max(1, Settings.ScanInterval);
             for (int y0 = 0; y0 < _height; y0++)
             {
-                for (int x0 = 0; x0 < _width; x0++)
+                // lines start on the image's edge, so between the top and bottom rows only the first and last columns are visited
+                for (int x0 = 0; x0 < _width; x0 += y0 == 0 || y0 == _height - 1 ? 1 : Math.Max(1, _width - 1))
                 {
                     // the lines of a direction are told apart by this number, the same along a line
                     int line = x0 * dy - y0 * dx;
