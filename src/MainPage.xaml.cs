@@ -110,7 +110,7 @@ namespace SilverlightSimpleBarcodeReaderDemo
 
             bool? res = openFileDialog.ShowDialog();
             // ShowDialog returns null or false when the user cancels, and then nothing changes.
-            if (res == true && res.HasValue)
+            if (res == true)
             {
                 // The image source is cleared before the old stream is closed, so the displayed
                 // image no longer refers to that stream.
