@@ -566,9 +566,7 @@ namespace SilverlightSimpleBarcodeReaderDemo
             {
                 IBarcodeInfo info = infos[i];
 
-                double leftTopX = info.Region.LeftTop.X;
-                double leftTopY = info.Region.LeftTop.Y;
-                Point leftTopPoint = new Point(leftTopX, leftTopY);
+                Point leftTopPoint = new Point(info.Region.LeftTop.X, info.Region.LeftTop.Y);
 
                 Point rightTopPoint = new Point(info.Region.RightTop.X, info.Region.RightTop.Y);
 
