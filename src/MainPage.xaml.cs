@@ -506,8 +506,6 @@ namespace SilverlightSimpleBarcodeReaderDemo
                 confidence = Math.Round(info.Confidence) + "%";
 
 
-            BarcodeType barcodeType = info.BarcodeType;
-
             // Only values that GS1Codec recognises as a GS1 format are decoded into application
             // identifiers; when decoding returns null the raw value is still shown after
             // filtering.
@@ -525,17 +523,17 @@ namespace SilverlightSimpleBarcodeReaderDemo
             else
                 value = RemoveSpecialCharacters(value);
 
-            string barcodeType2;
+            string barcodeTypeName;
             // Subset results such as GS1-128 are labelled with the subset name, because their
             // BarcodeType would only name the base symbology.
-            if (info is Vintasoft.SilverlightBarcode.BarcodeInfo.BarcodeSubsetInfo)
-                barcodeType2 = ((BarcodeInfo.BarcodeSubsetInfo)info).BarcodeSubset.ToString();
+            if (info is BarcodeInfo.BarcodeSubsetInfo)
+                barcodeTypeName = ((BarcodeInfo.BarcodeSubsetInfo)info).BarcodeSubset.ToString();
             else
-                barcodeType2 = barcodeType.ToString();
+                barcodeTypeName = info.BarcodeType.ToString();
 
             StringBuilder sb = new StringBuilder();
             // Results are numbered from 1 for display while the array index starts at 0.
-            sb.AppendLine(string.Format("[{0}:{1}]", index + 1, barcodeType2));
+            sb.AppendLine(string.Format("[{0}:{1}]", index + 1, barcodeTypeName));
             sb.AppendLine(string.Format("Value: {0}", value));
             sb.AppendLine(string.Format("Confidence: {0}", confidence));
             sb.AppendLine(string.Format("Reading quality: {0}", info.ReadingQuality));
